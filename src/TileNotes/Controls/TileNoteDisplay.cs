@@ -136,7 +136,7 @@ namespace MelveNia.TileNotes.Controls
       {
         TileNote note = this.DataContext as TileNote;
 
-        handler(this, new TileEventArgs(note.Id));
+        handler(this, new MelveNia.TileNotes.TileEventArgs(note.Id));
       }
     }
 
@@ -150,7 +150,7 @@ namespace MelveNia.TileNotes.Controls
       {
         TileNote note = this.DataContext as TileNote;
 
-        handler(this, new TileEventArgs(note.Id));
+        handler(this, new MelveNia.TileNotes.TileEventArgs(note.Id));
       }
     }
 
@@ -164,7 +164,7 @@ namespace MelveNia.TileNotes.Controls
       {
         TileNote note = this.DataContext as TileNote;
 
-        handler(this, new TileEventArgs(note.Id));
+        handler(this, new MelveNia.TileNotes.TileEventArgs(note.Id));
       }
     }
 
@@ -178,7 +178,7 @@ namespace MelveNia.TileNotes.Controls
       {
         TileNote note = this.DataContext as TileNote;
 
-        handler(this, new TileEventArgs(note.Id));
+        handler(this, new MelveNia.TileNotes.TileEventArgs(note.Id));
       }
     }
 

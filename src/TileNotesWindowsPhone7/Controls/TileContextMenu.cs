@@ -16,5 +16,5 @@ namespace MelveNia.TileNotes.Controls
     /// <summary>
     /// A handler for the Tile action events
     /// </summary>
-    public delegate void TileActionHandler(object sender, TileEventArgs e);
+    public delegate void TileActionHandler(object sender, MelveNia.TileNotes.TileEventArgs e);
 }

@@ -1,4 +1,4 @@
-using Note=MelveNia.TileNotes.VersionOne.Note;
+using Note=MelveNia.TileNotes.Note;
 
 namespace MelveNia.TileNotes
 {
@@ -6,15 +6,6 @@ namespace MelveNia.TileNotes
     {
         Edit,
         List
-    }
-
-    public enum TileFont
-    {
-        FreeScript,
-        Arial,
-        Roman,
-        Sketch,
-        Segoe
     }
 
     public enum TileSide
