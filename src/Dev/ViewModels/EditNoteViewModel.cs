@@ -345,6 +345,7 @@ namespace MelveNia.TileNotes.ViewModels
             {
                 this.FrontTile = new TileViewModel()
                 {
+                    Text = this.FrontTile != null ? this.FrontTile.Text : null,
                     TextColor = settings.TextColorFront,
                     TextSize = settings.TextSizeFront,
                     Font = settings.FontFront,
@@ -356,6 +357,7 @@ namespace MelveNia.TileNotes.ViewModels
 
                 this.BackTile = new TileViewModel()
                 {
+                    Text = this.BackTile != null ? this.BackTile.Text : null,
                     TextColor = settings.TextColorBack,
                     TextSize = settings.TextSizeBack,
                     Font = settings.FontBack,
