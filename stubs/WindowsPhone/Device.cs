@@ -50,6 +50,13 @@ namespace WindowsPhone
             }
         }
 
+        /// <summary>Shows what the app opens (a task, the store) in place of the app, which then comes back.</summary>
+        internal static void Show(string what)
+        {
+            Log.WriteLine(what);
+            Microsoft.Phone.Shell.PhoneApplicationService.Current?.RaiseDeactivatedAndActivated();
+        }
+
         internal static void Tap(FrameworkElement element)
         {
             if (element is ButtonBase button)

@@ -59,6 +59,13 @@ namespace Microsoft.Phone.Shell
         {
             Closing?.Invoke(this, new ClosingEventArgs());
         }
+
+        /// <summary>The app goes to the background while the phone shows something else, and comes back.</summary>
+        internal void RaiseDeactivatedAndActivated()
+        {
+            Deactivated?.Invoke(this, new DeactivatedEventArgs());
+            Activated?.Invoke(this, new ActivatedEventArgs());
+        }
     }
 
     public class ShellTileData
@@ -159,7 +166,7 @@ namespace Microsoft.Phone.Tasks
 
         public void Show()
         {
-            Device.Log.WriteLine("e-mail to " + To + ", subject " + Subject + ":\n" + Body);
+            Device.Show("e-mail to " + To + ", subject " + Subject + ":\n" + Body);
         }
     }
 
@@ -167,7 +174,7 @@ namespace Microsoft.Phone.Tasks
     {
         public void Show()
         {
-            Device.Log.WriteLine("store: review this app");
+            Device.Show("store: review this app");
         }
     }
 
@@ -175,7 +182,7 @@ namespace Microsoft.Phone.Tasks
     {
         public void Show()
         {
-            Device.Log.WriteLine("store: this app's details");
+            Device.Show("store: this app's details");
         }
     }
 
@@ -195,7 +202,7 @@ namespace Microsoft.Phone.Tasks
             var result = photo != null && File.Exists(photo)
                 ? new PhotoResult { TaskResult = TaskResult.OK, ChosenPhoto = File.OpenRead(photo) }
                 : new PhotoResult { TaskResult = TaskResult.Cancel };
-            Device.Log.WriteLine("photo chooser: " + (result.ChosenPhoto != null ? photo : "none"));
+            Device.Show("photo chooser: " + (result.ChosenPhoto != null ? photo : "none"));
             System.Windows.Threading.Dispatcher.Current.BeginInvoke(() =>
             {
                 using (result.ChosenPhoto)
