@@ -47,10 +47,10 @@ namespace TileNotes.Tests
             Assert.Equal(new[] { "Red", "72", "Arial", "Red", "72", "Arial" }, new[] { Value(note, "FrontTextColor"), Value(note, "FrontTextSize"),
                 Value(note, "FrontTextFont"), Value(note, "BackTextColor"), Value(note, "BackTextSize"), Value(note, "BackTextFont") });
 
-            _phone.Run("tap BackTilePreview", "tap Revert to defaults", "tap Remove back tile", "menu save to tile");
+            _phone.Run("tap FrontTilePreview", "tap Revert to defaults", "tap Remove back tile", "menu save to tile");
             note = _phone.Note(1);
-            Assert.Equal(new[] { "false", "Black", "42", "FreeScript", "Red", "Styled" }, new[] { Value(note, "HasBackTile"), Value(note, "BackTextColor"),
-                Value(note, "BackTextSize"), Value(note, "BackTextFont"), Value(note, "FrontTextColor"), Value(note, "FrontText") });
+            Assert.Equal(new[] { "false", "Black", "42", "FreeScript", "Red", "Styled" }, new[] { Value(note, "HasBackTile"), Value(note, "FrontTextColor"),
+                Value(note, "FrontTextSize"), Value(note, "FrontTextFont"), Value(note, "BackTextColor"), Value(note, "FrontText") });
         }
 
         [Fact]
