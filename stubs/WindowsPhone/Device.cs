@@ -18,6 +18,7 @@ namespace WindowsPhone
         internal static readonly Queue<MessageBoxResult> Answers = new Queue<MessageBoxResult>();
         internal static string PhotoToPick;
         internal static string PictureLibrary = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Pictures");
+        internal static string StartScreen = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "StartScreen.json");
 
         /// <summary>The licence the store reports; only a test's own call sets it otherwise.</summary>
         internal static bool Trial = true;

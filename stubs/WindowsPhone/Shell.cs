@@ -82,16 +82,22 @@ namespace Microsoft.Phone.Shell
         public string BackTitle { get; set; }
 
         public string BackContent { get; set; }
+
+        [System.Text.Json.Serialization.JsonInclude]
+        internal string NavigationUri { get; set; }
     }
 
-    /// <summary>A tile on the start screen: the app's primary tile first, then the secondary tiles it made.</summary>
+    /// <summary>A tile on the start screen: the app's primary tile first, then the secondary tiles it made.
+    /// The start screen is kept in a file of the phone's, so that it lasts across launches.</summary>
     public class ShellTile
     {
-        private static readonly List<ShellTile> Tiles = new List<ShellTile> { new ShellTile(new Uri("/", UriKind.Relative)) };
+        private static readonly List<ShellTile> Tiles = File.Exists(Device.StartScreen)
+            ? JsonSerializer.Deserialize<List<StandardTileData>>(File.ReadAllText(Device.StartScreen)).Select(d => new ShellTile(d)).ToList()
+            : new List<ShellTile> { new ShellTile(new StandardTileData { NavigationUri = "/" }) };
 
-        private ShellTile(Uri navigationUri)
+        private ShellTile(StandardTileData data)
         {
-            NavigationUri = navigationUri;
+            Data = data;
         }
 
         public static IEnumerable<ShellTile> ActiveTiles
@@ -99,15 +105,17 @@ namespace Microsoft.Phone.Shell
             get { return Tiles; }
         }
 
-        public Uri NavigationUri { get; }
+        public Uri NavigationUri
+        {
+            get { return new Uri(Data.NavigationUri, UriKind.Relative); }
+        }
 
-        internal StandardTileData Data { get; } = new StandardTileData();
+        internal StandardTileData Data { get; }
 
         public static void Create(Uri navigationUri, ShellTileData initialData)
         {
-            var tile = new ShellTile(navigationUri);
-            tile.Update(initialData);
-            Tiles.Add(tile);
+            Tiles.Add(new ShellTile(new StandardTileData { NavigationUri = navigationUri.OriginalString }));
+            Tiles.Last().Update(initialData);
         }
 
         /// <summary>Changes what the data sets; what it leaves null stays.</summary>
@@ -119,6 +127,7 @@ namespace Microsoft.Phone.Shell
             Data.BackBackgroundImage = standard.BackBackgroundImage ?? Data.BackBackgroundImage;
             Data.BackTitle = standard.BackTitle ?? Data.BackTitle;
             Data.BackContent = standard.BackContent ?? Data.BackContent;
+            File.WriteAllText(Device.StartScreen, JsonSerializer.Serialize(Tiles.Select(t => t.Data)));
         }
     }
 

@@ -63,7 +63,8 @@ namespace TileNotes.Tests
             Assert.Contains("TextBox #FrontTextBox \"One\"", Last(output));
             Assert.Equal("Two", Value(_phone.Note(2), "FrontText"));
 
-            output = _phone.Run("menu notes", "tap add pin", "open 2");
+            _phone.Run("menu notes", "tap add pin");
+            output = _phone.Run("open 2");
             Assert.StartsWith("--- /Views/EditNoteView.xaml?id=1", Last(output));
             Assert.Contains("TextBox #FrontTextBox \"One\"", Last(output));
         }
