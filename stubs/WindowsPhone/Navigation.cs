@@ -11,46 +11,32 @@ using Microsoft.Phone.Shell;
 
 namespace System.Windows.Navigation
 {
-    public enum NavigationMode { New, Back }
-
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(object content, Uri uri, NavigationMode mode)
+        public NavigationEventArgs(Uri uri)
         {
-            Content = content;
             Uri = uri;
-            NavigationMode = mode;
         }
 
-        public object Content { get; }
-
         public Uri Uri { get; }
-
-        public NavigationMode NavigationMode { get; }
     }
 
     public class NavigatingCancelEventArgs : CancelEventArgs
     {
-        public NavigatingCancelEventArgs(Uri uri, NavigationMode mode)
+        public NavigatingCancelEventArgs(Uri uri)
         {
             Uri = uri;
-            NavigationMode = mode;
         }
 
         public Uri Uri { get; }
-
-        public NavigationMode NavigationMode { get; }
     }
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public NavigationFailedEventArgs(Uri uri, Exception exception)
+        public NavigationFailedEventArgs(Exception exception)
         {
-            Uri = uri;
             Exception = exception;
         }
-
-        public Uri Uri { get; }
 
         public Exception Exception { get; }
 
@@ -146,7 +132,7 @@ namespace Microsoft.Phone.Controls
 
         public bool Navigate(Uri source)
         {
-            if (Cancelled(source, NavigationMode.New))
+            if (Cancelled(source))
                 return false;
             string[] parts = source.OriginalString.Split(new[] { '?' }, 2);
             var assembly = Application.Current.GetType().Assembly;
@@ -157,7 +143,7 @@ namespace Microsoft.Phone.Controls
             }
             catch (InvalidOperationException ex)
             {
-                var failed = new NavigationFailedEventArgs(source, ex);
+                var failed = new NavigationFailedEventArgs(ex);
                 NavigationFailed?.Invoke(this, failed);
                 if (failed.Handled)
                     return false;
@@ -172,21 +158,21 @@ namespace Microsoft.Phone.Controls
                 .ToDictionary(p => Uri.UnescapeDataString(p[0]), p => p.Length > 1 ? Uri.UnescapeDataString(p[1]) : ""));
             if (Content is PhoneApplicationPage current)
             {
-                current.OnNavigatedFrom(new NavigationEventArgs(page, source, NavigationMode.New));
+                current.OnNavigatedFrom(new NavigationEventArgs(source));
                 _backStack.Push(current);
             }
-            Show(page, NavigationMode.New);
+            Show(page);
             return true;
         }
 
         public void GoBack()
         {
             var previous = _backStack.Peek();
-            if (Cancelled(previous.Source, NavigationMode.Back))
+            if (Cancelled(previous.Source))
                 return;
             _backStack.Pop();
-            ((PhoneApplicationPage)Content).OnNavigatedFrom(new NavigationEventArgs(previous, previous.Source, NavigationMode.Back));
-            Show(previous, NavigationMode.Back);
+            ((PhoneApplicationPage)Content).OnNavigatedFrom(new NavigationEventArgs(previous.Source));
+            Show(previous);
         }
 
         /// <summary>The back key: the page may cancel it; else back, or false when the app closes on its first page.</summary>
@@ -205,18 +191,18 @@ namespace Microsoft.Phone.Controls
             return false;
         }
 
-        private bool Cancelled(Uri uri, NavigationMode mode)
+        private bool Cancelled(Uri uri)
         {
-            var navigating = new NavigatingCancelEventArgs(uri, mode);
+            var navigating = new NavigatingCancelEventArgs(uri);
             Navigating?.Invoke(this, navigating);
             return navigating.Cancel;
         }
 
-        private void Show(PhoneApplicationPage page, NavigationMode mode)
+        private void Show(PhoneApplicationPage page)
         {
             Content = page;
             Source = page.Source;
-            var args = new NavigationEventArgs(page, page.Source, mode);
+            var args = new NavigationEventArgs(page.Source);
             Navigated?.Invoke(this, args);
             page.OnNavigatedTo(args);
         }
