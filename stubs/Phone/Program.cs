@@ -35,6 +35,8 @@ static class Program
         }
         if (running)
             Print();
+        else
+            Console.WriteLine("app closed");
     }
 
     /// <summary>The action a line asks for, or null (said why) when it names nothing on the page.</summary>

@@ -44,10 +44,7 @@ namespace WindowsPhone
                 while (ex is TargetInvocationException && ex.InnerException != null)
                     ex = ex.InnerException;
                 Log.WriteLine("unhandled exception: " + ex.Message);
-                if (Application.Current.RaiseUnhandledException(ex))
-                    return true;
-                Log.WriteLine("app closed");
-                return false;
+                return Application.Current.RaiseUnhandledException(ex);
             }
         }
 
