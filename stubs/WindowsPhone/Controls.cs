@@ -5,7 +5,9 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Windows.Data;
 using System.Windows.Media;
+using System.Windows.Media.Animation;
 
 namespace System.Windows.Controls
 {
@@ -53,6 +55,22 @@ namespace System.Windows.Controls
         internal override IEnumerable<FrameworkElement> VisualChildren
         {
             get { return _templateRoot != null ? new[] { _templateRoot } : base.VisualChildren; }
+        }
+
+        /// <summary>Sets at once the last key frame of each animation in the template's state of that name.</summary>
+        internal bool GoToState(string stateName)
+        {
+            VisualState = stateName;
+            var state = _templateRoot?.VisualStateGroups.SelectMany(g => g.States).FirstOrDefault(s => s.Name == stateName);
+            if (state == null)
+                return false;
+            foreach (var animation in state.Storyboard.Children.OfType<ObjectAnimationUsingKeyFrames>())
+            {
+                var target = _templateNames[animation.TargetName];
+                var property = target.GetType().GetProperty(animation.TargetProperty);
+                property.SetValue(target, BindingExpression.Coerce(animation.KeyFrames.Last().Value, property.PropertyType));
+            }
+            return true;
         }
     }
 

@@ -105,6 +105,9 @@ namespace System.Windows.Media.Animation
 {
     public class Timeline
     {
+        /// <summary>Storyboard.TargetName and Storyboard.TargetProperty, as the XAML sets them.</summary>
+        internal string TargetName, TargetProperty;
+
         public Duration Duration { get; set; }
 
         public event EventHandler Completed;
@@ -120,6 +123,17 @@ namespace System.Windows.Media.Animation
         public double? From { get; set; }
 
         public double? To { get; set; }
+    }
+
+    /// <summary>A visual state sets its last key frame's value at once (Control.GoToState).</summary>
+    public class ObjectAnimationUsingKeyFrames : Timeline
+    {
+        public List<DiscreteObjectKeyFrame> KeyFrames { get; } = new List<DiscreteObjectKeyFrame>();
+    }
+
+    public class DiscreteObjectKeyFrame
+    {
+        public object Value { get; set; }
     }
 
     /// <summary>Nothing is animated: Begin completes at once.</summary>

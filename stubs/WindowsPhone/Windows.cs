@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using WindowsPhone;
@@ -152,6 +153,9 @@ namespace System.Windows
 
         public string Name { get; set; }
 
+        /// <summary>VisualStateManager.VisualStateGroups, set on a template's root.</summary>
+        internal List<VisualStateGroup> VisualStateGroups { get; } = new List<VisualStateGroup>();
+
         public FrameworkElement Parent { get; internal set; }
 
         public object DataContext
@@ -280,9 +284,20 @@ namespace System.Windows
     {
         public static bool GoToState(Control control, string stateName, bool useTransitions)
         {
-            control.VisualState = stateName;
-            return true;
+            return control.GoToState(stateName);
         }
+    }
+
+    public class VisualStateGroup
+    {
+        public List<VisualState> States { get; } = new List<VisualState>();
+    }
+
+    public class VisualState
+    {
+        internal string Name;
+
+        public Storyboard Storyboard { get; set; }
     }
 
     public static class MessageBox

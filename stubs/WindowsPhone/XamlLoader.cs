@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Media.Animation;
 using System.Xml.Linq;
 
 namespace System.Windows
@@ -14,7 +15,7 @@ namespace System.Windows
     {
         private static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
         private static readonly string[] DefaultNamespaces = { "System.Windows", "System.Windows.Controls", "System.Windows.Controls.Primitives", "System.Windows.Media", "System.Windows.Media.Animation", "System.Windows.Media.Imaging" };
-        private static readonly string[] ContentProperties = { "Children", "Items", "Setters", "Content" };
+        private static readonly string[] ContentProperties = { "Children", "Items", "Setters", "Content", "States", "Storyboard", "KeyFrames" };
         private static readonly Dictionary<Assembly, ResourceDictionary> Themes = new Dictionary<Assembly, ResourceDictionary>();
 
         private readonly object _root;
@@ -88,10 +89,20 @@ namespace System.Windows
                     _names[attribute.Value] = target;
                     if (target is FrameworkElement named)
                         named.Name = attribute.Value;
+                    else if (target is VisualState state)
+                        state.Name = attribute.Value;
+                }
+                else if (target is Timeline timeline && name == "Storyboard.TargetName")
+                {
+                    timeline.TargetName = attribute.Value;
+                }
+                else if (target is Timeline animated && name == "Storyboard.TargetProperty")
+                {
+                    animated.TargetProperty = attribute.Value;
                 }
                 else if (attribute.Name.Namespace == X || name.Contains("."))
                 {
-                    // x:Class, x:Key and attached properties (Grid.Row) are passed over
+                    // x:Class, x:Key and the other attached properties (Grid.Row) are passed over
                 }
                 else if (type.GetEvent(name) is EventInfo e)
                 {
@@ -115,7 +126,7 @@ namespace System.Windows
                 string name = child.Name.LocalName;
                 if (name.Contains("."))
                 {
-                    var property = type.GetProperty(name.Substring(name.IndexOf('.') + 1));
+                    var property = type.GetProperty(name.Substring(name.IndexOf('.') + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                     var current = property?.GetValue(target);
                     if (current is IList || current is IDictionary)
                     {

@@ -73,17 +73,22 @@ namespace TileNotes.Tests
         public void NotesListDeletesPinsFlipsAndHidesAddPin()
         {
             _phone.Run();
-            _phone.Run("type FrontTextBox First", "menu save to tile", "menu new note", "type FrontTextBox Second", "menu save to tile");
+            _phone.Run("type FrontTextBox First", "tap Add back tile", "type BackTextBox Back", "menu save to tile", "menu new note", "type FrontTextBox Second", "menu save to tile");
             string list = Last(_phone.Run("menu notes"));
             Assert.True(list.IndexOf("\"Second\"") < list.IndexOf("\"First\""));
             Assert.Contains("Button #AddPinButton \"add pin\" (collapsed)", list.Substring(0, list.IndexOf("\"First\"")));
-            Assert.DoesNotContain("(collapsed)", list.Substring(list.IndexOf("\"First\"")).Split("Grid #TilePreview")[0].Replace("Elipses \"...\" (collapsed)", ""));
+            Assert.Contains("Button #AddPinButton \"add pin\"\n", list.Substring(list.IndexOf("\"First\"")));
+            Assert.Contains("Grid #BackSide (collapsed)", list);
 
-            string output = _phone.Run("menu notes", "tap pin 2", "tiles", "tap add pin", "tap flip");
+            string output = _phone.Run("menu notes", "tap pin 2", "tiles", "tap add pin", "tap flip", "tap flip back");
             Assert.Contains("tile 1: / front=isostore:/Shared/ShellContent/1_Front.jpg", output);
+            string flipped = Last(output.Substring(0, output.LastIndexOf("--- ")));
+            Assert.Contains("TextBlock #BackText \"Back\"", flipped);
+            Assert.Contains("ToggleButton #FlipButtonAlternative \"flip back\"\n", flipped);
+            Assert.DoesNotContain("\"First\"", flipped);
             list = Last(output);
             Assert.True(list.IndexOf("\"First\"") < list.IndexOf("\"Second\""));
-            Assert.Contains("TileNoteDisplay [state Flipped]", list);
+            Assert.DoesNotContain("\"Back\"", list);
             Assert.Contains("\"CurrentTile\":[\"System.Int32, System.Private.CoreLib\",\"1\"]", _phone.Settings);
 
             output = _phone.Run("menu notes", "answer cancel", "tap delete", "tap delete");
