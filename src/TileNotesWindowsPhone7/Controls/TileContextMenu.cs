@@ -6,7 +6,7 @@ using MelveNia.TileNotes.Views;
 namespace MelveNia.TileNotes.Controls
 {
     /// <summary>
-    /// The argument in a TileActionHandler
+    /// A tile argument by Guid; TileActionHandler takes MelveNia.TileNotes.TileEventArgs (the note's int id)
     /// </summary>
     public class TileEventArgs : EventArgs
     {
