@@ -289,7 +289,7 @@ namespace MelveNia.TileNotes
 			public static string GetTileImageFileName(int noteId, TileSide side)
 			{
 				string postFix = side == TileSide.Back ? "_Back.jpg" : "_Front.jpg";
-				return "Shared/ShellContent/" + noteId + postFix; ;
+				return "Shared/ShellContent/" + noteId + postFix;
 			}
 		}
 

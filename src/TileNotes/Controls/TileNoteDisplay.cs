@@ -26,7 +26,7 @@ namespace MelveNia.TileNotes.Controls
     {
       get
       {
-        return (object)GetValue(FrontContentProperty); 
+        return GetValue(FrontContentProperty); 
       }
       set
       {
@@ -38,7 +38,7 @@ namespace MelveNia.TileNotes.Controls
     {
       get
       { 
-        return (object)GetValue(BackContentProperty);
+        return GetValue(BackContentProperty);
       }
       set
       {
